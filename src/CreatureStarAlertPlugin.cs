@@ -74,7 +74,7 @@ public sealed class CreatureStarAlertPlugin : BaseUnityPlugin
             }
 
             Report(character, AlertReason.Loaded);
-            if (_config.MaxDistance <= 0f || CreatureAlert.DistanceFromLocalPlayer(character) <= _config.MaxDistance)
+            if (CreatureAlert.IsInRange(character, _config.MaxDistance))
             {
                 relevant.Add(character.GetZDOID());
             }

@@ -58,7 +58,7 @@ public sealed class AlertManager : IAlertManager
             return AlertOutcome.NotWatched;
         }
 
-        if (_config.MaxDistance > 0f && CreatureAlert.DistanceFromLocalPlayer(character) > _config.MaxDistance)
+        if (!CreatureAlert.IsInRange(character, _config.MaxDistance))
         {
             return AlertOutcome.OutOfRange;
         }

@@ -39,4 +39,11 @@ public sealed class CreatureAlert
 
     public static float DistanceFromLocalPlayer(Character character) =>
         Vector3.Distance(Player.m_localPlayer.transform.position, character.transform.position);
+
+    /// <summary>
+    ///     True when the creature is within <paramref name="maxDistance"/> metres of the local player,
+    ///     or always when it is 0, which switches the distance filter off.
+    /// </summary>
+    public static bool IsInRange(Character character, float maxDistance) =>
+        maxDistance <= 0f || DistanceFromLocalPlayer(character) <= maxDistance;
 }
