@@ -171,12 +171,12 @@ public sealed class PluginConfig : IDetectionConfig, ICreatureFilterConfig, IBan
     private const string AlertSection = "Alert";
 
     // Values of the 'Anchor' and 'PositionUnit' settings, as they are written in the config file
-    private const string PositionTopLeft = "TopLeft";
     /// <summary>
     /// Each anchor string appears twice: in the AcceptableValueList of the Anchor binding and as a
     /// case in ParseAnchor. Adding an anchor therefore means updating both, as well as
     /// BannerAnchor.
     /// </summary>
+    private const string PositionTopLeft = "TopLeft";
     private const string PositionTopCenter = "TopCenter";
     private const string PositionTopRight = "TopRight";
     private const string PositionLeft = "Left";
@@ -285,7 +285,7 @@ public sealed class PluginConfig : IDetectionConfig, ICreatureFilterConfig, IBan
             new ConfigDescription(
                 "Maximum distance in metres between the player and the creature for an alert. " +
                 "0 = no distance filter: every creature the game has loaded is considered. The game unloads " +
-                $"zones and their creatures beyond its simulation distance (about 200 m with the default " +
+                "zones and their creatures beyond its simulation distance (about 200 m with the default " +
                 $"settings), so the setting stops at {MaxLoadedCreatureDistance} m: a larger value could " +
                 "never make a difference.",
                 new AcceptableValueRange<float>(0.0f, MaxLoadedCreatureDistance)));
@@ -518,10 +518,10 @@ public sealed class PluginConfig : IDetectionConfig, ICreatureFilterConfig, IBan
             "instead of the closest one. Ties are always broken by distance.");
 
         // Any setting that shapes what gets detected raises DetectionChanged when it changes.
-        _starsMinimum.SettingChanged += OnDetectionChanged;
         // Only these five entries relay their changes. Enabled, DebugLogging, ReAlertOnZoneLoad,
         // ScanIntervalSeconds and every Alert section setting raise no DetectionChanged; their
         // readers see a new value only at their next property read.
+        _starsMinimum.SettingChanged += OnDetectionChanged;
         _creaturePatterns.SettingChanged += OnDetectionChanged;
         _maxDistance.SettingChanged += OnDetectionChanged;
         _ignoreTamed.SettingChanged += OnDetectionChanged;
